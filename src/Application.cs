@@ -1,0 +1,17 @@
+using ExcelDna.Integration;
+using ESharperExt;
+using ESharper.Base.Context;
+using ESharper.Base;
+
+namespace ESharper
+{
+   class Application
+   {
+      public static Controller GetController()
+      {
+         return controller;
+      }
+
+      static Controller controller = new Controller();
+   }
+}
