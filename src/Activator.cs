@@ -3,9 +3,7 @@ using System;
 using ESharperExt;
 using ESharper.Base;
 using System.Windows;
-using ESharper.UI.Updating;
 using System.ServiceModel;
-using ESharper.ServerUpdateService;
 
 namespace ESharper
 {

@@ -1,6 +1,5 @@
 using ExcelDna.Integration;
 using ESharperExt;
-using ESharper.Base.Context;
 using ESharper.Base;
 
 namespace ESharper
