@@ -79,10 +79,16 @@ namespace ESharper.Tests
             string directory = Directory.GetCurrentDirectory();
             Directory.SetCurrentDirectory(folder);
             var ignoring = new UserAssembliesResolver();
-            ignoring.AddRange(new List<string> { "UserLibrary.dll", Path.Combine(folder, "UserLibrary.bin") });
-            Assert.Throws<FileNotFoundException>(() => Assembly.Load("UserLibrary, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null"));
-            ignoring.Close();
-            Directory.SetCurrentDirectory(directory);
+            try
+            {
+                ignoring.AddRange(new List<string> { "UserLibrary.dll", Path.Combine(folder, "UserLibrary.bin") });
+                Assert.Throws<FileNotFoundException>(() => Assembly.Load("UserLibrary, Version=0.0.0.0, Culture=neutral, PublicKeyToken=null"));
+            }
+            finally
+            {
+                ignoring.Close();
+                Directory.SetCurrentDirectory(directory);
+            }
 
             var resolver = new UserAssembliesResolver();
             resolver.AddRange(module.referencedAssemblies);

@@ -1,6 +1,8 @@
 using System.Linq;
+using System.Reflection;
 using ESharper.Base;
 using ExcelDna.Integration;
+using Module = ESharper.Base.Module;
 using Xunit;
 
 namespace ESharper.Tests
@@ -35,16 +37,20 @@ namespace ESharper.Tests
         }
 
         [Fact]
-        public void WorkbookKeepsOnePartWithTheLastSavedModule()
+        public void WorkbookKeepsOnePartWithTheLastSavedModuleAndRegistersIt()
         {
             var workbook = new Workbook();
             Assert.Null(ExcelXMLParts.Load(workbook, xmlns));
 
-            SaveToWorkbook(workbook, "first");
-            SaveToWorkbook(workbook, "second");
-
+            SaveToWorkbook(workbook, "public static class W { public static double WorkbookScale(double x) { return x; } }");
+            SaveToWorkbook(workbook, "public static class W { public static double WorkbookScale(double x) { return 3 * x; } }");
             Assert.Single(workbook.CustomXMLParts.SelectByNamespace(xmlns));
-            Assert.Equal("second", Storage.LoadFromString(ExcelXMLParts.Load(workbook, xmlns), xmlns).functions.Single().code);
+
+            Module loaded = Storage.LoadFromString(ExcelXMLParts.Load(workbook, xmlns), xmlns).functions.Single();
+            ICompilerResults results = Compiler.CompileInMemory(loaded, new ReferenceManager().GetAllReferences(loaded.referencedAssemblies));
+            new FunctionRegistration().RegisterWorkbookMethods(workbook, AssemblyParser.GetMethods(results.GetAssembly(), BindingFlags.Public | BindingFlags.Static));
+            dynamic excel = ExcelDnaUtil.Application;
+            Assert.Equal(6.0, (double)excel.Run("WorkbookScale", 2.0));
         }
 
         static void SaveToWorkbook(Workbook workbook, string code)
