@@ -21,7 +21,7 @@ namespace ESharper.Tests
             return Compiler.CompileInMemory(module, new ReferenceManager().GetAllReferences(module.referencedAssemblies));
         }
 
-        static List<MethodInfo> MethodsOf(Module module)
+        internal static List<MethodInfo> MethodsOf(Module module)
         {
             return AssemblyParser.GetMethods(Compile(module).GetAssembly(), BindingFlags.Public | BindingFlags.Static);
         }

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using ESharper.Base;
 using ExcelDna.Integration;
 using Module = ESharper.Base.Module;
@@ -47,8 +46,7 @@ namespace ESharper.Tests
             Assert.Single(workbook.CustomXMLParts.SelectByNamespace(xmlns));
 
             Module loaded = Storage.LoadFromString(ExcelXMLParts.Load(workbook, xmlns), xmlns).functions.Single();
-            ICompilerResults results = Compiler.CompileInMemory(loaded, new ReferenceManager().GetAllReferences(loaded.referencedAssemblies));
-            new FunctionRegistration().RegisterWorkbookMethods(workbook, AssemblyParser.GetMethods(results.GetAssembly(), BindingFlags.Public | BindingFlags.Static));
+            new FunctionRegistration().RegisterWorkbookMethods(workbook, FunctionsTests.MethodsOf(loaded));
             dynamic excel = ExcelDnaUtil.Application;
             Assert.Equal(6.0, (double)excel.Run("WorkbookScale", 2.0));
         }
