@@ -19,6 +19,11 @@ namespace ESharper
 
         public int GetID(dynamic workbook)
         {
+            int id = workbooks.IndexOf((Object)workbook);
+            if (id >= 0)
+            {
+                return id;
+            }
             workbooks.Add(workbook);
             return workbooks.Count - 1;
         }
