@@ -12,17 +12,5 @@ namespace ESharper.Tests
             var host = new IPCServiceHost();
             host.Close();
         }
-
-        // The editor gets a workbook's id and later saves to it, so one workbook keeps one id.
-        [Fact]
-        public void WorkbookKeepsItsIDAcrossCalls()
-        {
-            var mapper = new WorkbookIDMapper();
-            var workbook = new ExcelDna.Integration.Workbook();
-            int id = mapper.GetID(workbook);
-            Assert.Equal(id, mapper.GetID(workbook));
-            Assert.NotEqual(id, mapper.GetID(new ExcelDna.Integration.Workbook()));
-            Assert.Same(workbook, mapper.GetWorkbook(id));
-        }
     }
 }

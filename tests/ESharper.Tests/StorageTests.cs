@@ -59,14 +59,16 @@ namespace ESharper.Tests
         }
 
         [Fact]
-        public void WorkbookIDMapperGivesBackOnlyTheWorkbooksItNumbered()
+        public void WorkbookIDMapperKeepsOneIDAWorkbookAndGivesBackOnlyTheWorkbooksItNumbered()
         {
             var mapper = new WorkbookIDMapper();
             var workbook = new Workbook();
             int id = mapper.GetID(workbook);
 
+            Assert.Equal(id, mapper.GetID(workbook));
             Assert.Same(workbook, mapper.GetWorkbook(id));
             Assert.Null(mapper.GetWorkbook(id + 1));
+            Assert.NotEqual(id, mapper.GetID(new Workbook()));
         }
     }
 }
