@@ -17,7 +17,7 @@ namespace ESharper {
 		public static void Recalculate() {
 			dynamic app = ExcelDnaUtil.Application;
 			if (app != null) {
-				var sheet = app.activeSheet;
+				var sheet = app.ActiveSheet;
 				if (sheet != null)
 					sheet.Calculate();
 			}

@@ -15,8 +15,7 @@ namespace ExcelDna.Integration
     {
         public Workbook ActiveWorkbook { get; set; }
 
-        // Excel's late binding ignores case; ESharper asks for the active sheet as "activeSheet".
-        public Worksheet activeSheet { get; } = new Worksheet();
+        public Worksheet ActiveSheet { get; } = new Worksheet();
 
         public object StatusBar { get; set; }
 
