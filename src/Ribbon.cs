@@ -9,7 +9,7 @@ namespace ESharper
     public class Ribbon : ExcelRibbon
     {
         /// Callback for OnEditFunctions control 
-        public void OnEditFunctions(IRibbonControl control1)
+        public void OnEditFunctions(IRibbonControl control)
         {
             try
             {
@@ -22,7 +22,7 @@ namespace ESharper
         }
 
         /// Callback for OnEditWorkbookFunctions control 
-        public void OnEditWorkbookFunctions(IRibbonControl control1)
+        public void OnEditWorkbookFunctions(IRibbonControl control)
         {
             try
             {
@@ -35,7 +35,7 @@ namespace ESharper
         }
 
         /// Callback for OnEditCommand control 
-        public void OnEditCommand(IRibbonControl control1)
+        public void OnEditCommand(IRibbonControl control)
         {
             try
             {
@@ -48,7 +48,7 @@ namespace ESharper
         }
 
         /// Callback for Email Support control 
-        public void OnEmailSupport(IRibbonControl control1)
+        public void OnEmailSupport(IRibbonControl control)
         {
             try
             {
@@ -61,7 +61,7 @@ namespace ESharper
         }
 
         /// Callback for OnAbout control 
-        public void OnAbout(IRibbonControl control1)
+        public void OnAbout(IRibbonControl control)
         {
             try
             {
