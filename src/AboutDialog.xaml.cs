@@ -19,7 +19,7 @@ namespace ESharper {
 		public AboutDialog(string registrationStatus, bool enableRegistration) {
 			InitializeComponent();
 
-			versionLabel.Content = "ESharper v" + "1.8.0" + ".";
+			versionLabel.Content = "ESharper v1.8.0.";
 			registeredLabel.Content = registrationStatus;
 			if (!enableRegistration)
 				registrationLink.Visibility = Visibility.Collapsed;
